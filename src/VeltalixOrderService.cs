@@ -468,21 +468,21 @@ namespace Veltalix
 
                     int iterator = 0;
                     // iterator counts items across every order entry, so ItemInformation gets one
-                    // entry per inventory item in submission order. The customizations used for
-                    // every item, however, are those of the first item of the first entry, read
-                    // above.
+                    // entry per inventory item in submission order. Each item takes its supplier
+                    // id and points from its own customizations, and its locale from its own
+                    // order entry.
                     foreach (OrderEntry orderEntry in submitOrdersSearchOptions.orderEntryRequests)
                     {
                         foreach (BaseOrderItem orderItems in orderEntry.inventoryOrderItems)
                         {
-                            if (itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("SupplierItemId")) != null)
+                            if (orderItems.itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("SupplierItemId")) != null)
                             {
                                 // SupplierItemId is expected to hold three parts joined by "::",
                                 // in the order vendor, SKU and catalogue, as in
                                 // "VendorA::SKU1::Main". A value with fewer than three parts makes
                                 // the indexing below throw IndexOutOfRangeException, which the
                                 // catch turns into a logged subsystem error and rethrows.
-                                string[] tree = (itemCustomizations != null && itemCustomizations.Count > 0 ? itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("SupplierItemId")) != null ? itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("SupplierItemId")).parameterValue : string.Empty : string.Empty).Split(new string[] { "::" }, StringSplitOptions.None);
+                                string[] tree = (orderItems.itemCustomizations != null && orderItems.itemCustomizations.Count > 0 ? orderItems.itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("SupplierItemId")) != null ? orderItems.itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("SupplierItemId")).parameterValue : string.Empty : string.Empty).Split(new string[] { "::" }, StringSplitOptions.None);
                                 if (tree != null && tree.Any())
                                 {
                                     veltalixSubmitOrdersRequest.participantOrderDetails.ItemInformation.Add(new Item());
@@ -494,9 +494,9 @@ namespace Veltalix
                             // Locale, quantity and points are written into
                             // ItemInformation[iterator]. That slot exists only if an Item was
                             // added just above, because SupplierItemId was present.
-                            veltalixSubmitOrdersRequest.participantOrderDetails.ItemInformation[iterator].Locale = orderCustomizations != null && orderCustomizations.Count > 0 ? orderCustomizations.FirstOrDefault(p => p.parameterName.Equals("OrderLocale")) != null ? orderCustomizations.FirstOrDefault(p => p.parameterName.Equals("OrderLocale")).parameterValue : string.Empty : string.Empty;
+                            veltalixSubmitOrdersRequest.participantOrderDetails.ItemInformation[iterator].Locale = orderEntry.orderCustomizations != null && orderEntry.orderCustomizations.Count > 0 ? orderEntry.orderCustomizations.FirstOrDefault(p => p.parameterName.Equals("OrderLocale")) != null ? orderEntry.orderCustomizations.FirstOrDefault(p => p.parameterName.Equals("OrderLocale")).parameterValue : string.Empty : string.Empty;
                             veltalixSubmitOrdersRequest.participantOrderDetails.ItemInformation[iterator].Quantity = orderItems.quantity;
-                            veltalixSubmitOrdersRequest.participantOrderDetails.ItemInformation[iterator].Points = addUpPoints(itemCustomizations);
+                            veltalixSubmitOrdersRequest.participantOrderDetails.ItemInformation[iterator].Points = addUpPoints(orderItems.itemCustomizations);
                             iterator++;
                         }
                     }
@@ -546,13 +546,12 @@ namespace Veltalix
             int otherPirce = 0;
             try
             {
-                // Convert.ToInt16 accepts only whole numbers from -32768 to 32767. A decimal such
-                // as "12.50" raises FormatException, and "40000" raises OverflowException.
-                // Validation only checks that these values are present, so these exceptions
-                // surface here and abort building the request.
-                MerchantSkuPrice = Convert.ToInt16(orderItemCustomizations != null && orderItemCustomizations.Count > 0 ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellMerchandise")) != null ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellMerchandise")).parameterValue : string.Empty : string.Empty);
-                shippingPrice = Convert.ToInt16(orderItemCustomizations != null && orderItemCustomizations.Count > 0 ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellShipping")) != null ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellShipping")).parameterValue : string.Empty : string.Empty);
-                otherPirce = Convert.ToInt16(orderItemCustomizations != null && orderItemCustomizations.Count > 0 ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellOther")) != null ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellOther")).parameterValue : string.Empty : string.Empty);
+                // Convert.ToInt32 accepts only whole numbers. A decimal such as "12.50" raises
+                // FormatException. Validation only checks that these values are present, so
+                // such exceptions surface here and abort building the request.
+                MerchantSkuPrice = Convert.ToInt32(orderItemCustomizations != null && orderItemCustomizations.Count > 0 ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellMerchandise")) != null ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellMerchandise")).parameterValue : string.Empty : string.Empty);
+                shippingPrice = Convert.ToInt32(orderItemCustomizations != null && orderItemCustomizations.Count > 0 ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellShipping")) != null ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellShipping")).parameterValue : string.Empty : string.Empty);
+                otherPirce = Convert.ToInt32(orderItemCustomizations != null && orderItemCustomizations.Count > 0 ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellOther")) != null ? orderItemCustomizations.FirstOrDefault(p => p.parameterName.Equals("ItemSellOther")).parameterValue : string.Empty : string.Empty);
             }
             catch (FormatException fe)
             {
@@ -566,7 +565,6 @@ namespace Veltalix
             {
                 throw e;
             }
-            // The three Int16 values are added as int, so their sum cannot overflow.
             return Convert.ToString(MerchantSkuPrice + shippingPrice + otherPirce);
         }
 
@@ -1331,11 +1329,9 @@ namespace Veltalix
                     // Extracts the serialized content without xml headers
                     serializedContent = stringWriter.ToString();
                     // XmlSerializer writing to a StringWriter emits the declaration <?xml
-                    // version="1.0" encoding="utf-16"?>, which is 39 characters, followed by a
-                    // line break, so 41 characters are cut. The cut only lands on the root element
-                    // while the serializer keeps producing exactly that declaration and a
-                    // two-character CRLF line break.
-                    serializedContent = serializedContent.Substring(41);
+                    // version="1.0" encoding="utf-16"?> and the platform's line break. The cut
+                    // lands on the next '<', the root element.
+                    serializedContent = serializedContent.Substring(serializedContent.IndexOf('<', 1));
                 }
             }
             catch

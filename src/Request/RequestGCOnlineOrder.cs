@@ -75,4 +75,40 @@ namespace Veltalix.Request
         public string EncryptedRequestToken { get; set; }
     }
 
+    public class OrderShippingInformation
+    {
+        public string CountryCode { get; set; }
+
+        public string RecepientName { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        public string AddressLine1 { get; set; }
+
+        public string AddressLine2 { get; set; }
+
+        public string AddressLine3 { get; set; }
+
+        public string City { get; set; }
+
+        public string StateProvince { get; set; }
+
+        public string PostalCode { get; set; }
+
+        public string HomeNightPhone { get; set; }
+
+        public string BusinessDayPhone { get; set; }
+
+        public string Email { get; set; }
+
+        public string Miscellaneous1 { get; set; }
+
+        public string CPFNumber { get; set; }
+    }
+
+    public class Miscellaneous
+    {
+    }
 }
