@@ -103,7 +103,7 @@ namespace MarsFramework.Helpers
 
         public static void CreateEvent(MMSEvent mmsEvent)
         {
-            Write(Severity.Information, mmsEvent, "event of service " + mmsEvent.ServiceID + ": " + mmsEvent.Mode);
+            Write(Severity.Information, mmsEvent, "event of service " + mmsEvent?.ServiceID + ": " + mmsEvent?.Mode);
         }
 
         /// <summary>Each service code gets the next id when it is first asked for.</summary>
