@@ -133,7 +133,7 @@ namespace Veltalix
             {
                 //Validation Starts
                 //1. Check whethet Request Object/Ordder Required Fields and Participant Required Fields are null or Empty
-                if (
+                if (submitOrdersSearchOptions != null &&
                     (submitOrdersSearchOptions.orderEntryRequests == null ||
                     submitOrdersSearchOptions.orderEntryRequests.Count == 0 ||
                     submitOrdersSearchOptions.orderEntryRequests[0].inventoryOrderItems == null ||
@@ -177,7 +177,7 @@ namespace Veltalix
                 ParticipantDemographics contactDetails = submitOrdersSearchOptions.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation;
 
                 //3.a Validation of AddressLine1 field completed
-                if (contactDetails.addresses[0] == null || (string.IsNullOrEmpty(contactDetails.addresses[0].addressLine1)))
+                if (contactDetails.addresses == null || contactDetails.addresses.Count == 0 || contactDetails.addresses[0] == null || (string.IsNullOrEmpty(contactDetails.addresses[0].addressLine1)))
                 {
                     responseStatus = PopulateStatus(ErrorFields.MISSING_REQUIRED_FIELD, new Dictionary<string, string> { { "RequiredFieldName", "AddressLine1" } }, true);
                     return responseStatus;
@@ -242,7 +242,7 @@ namespace Veltalix
                 }
 
                 //3.g Validation of Phone Number field completed
-                foreach (ContactNumber pn in contactDetails.contactNumbers)
+                foreach (ContactNumber pn in contactDetails.contactNumbers ?? new Collection<ContactNumber>())
                 {
                     if (pn.phoneNumber.Length > 80)
                     {
@@ -444,11 +444,11 @@ namespace Veltalix
                         if (string.IsNullOrEmpty(veltalixSubmitOrdersRequest.orderShippingInformation.BusinessDayPhone))
                         {
                             if (contactDetails.contactNumbers.Any(cn => cn.phoneType == Maritz.MMS.Entities.Participant.PhoneType.Mobile))
-                                veltalixSubmitOrdersRequest.orderShippingInformation.HomeNightPhone = contactDetails.contactNumbers.FirstOrDefault(cn => cn.phoneType == Maritz.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber;
+                                veltalixSubmitOrdersRequest.orderShippingInformation.BusinessDayPhone = contactDetails.contactNumbers.FirstOrDefault(cn => cn.phoneType == Maritz.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber;
                             if (string.IsNullOrEmpty(veltalixSubmitOrdersRequest.orderShippingInformation.BusinessDayPhone))
                             {
                                 if (contactDetails.contactNumbers.Any(cn => cn.phoneType == Maritz.MMS.Entities.Participant.PhoneType.Business))
-                                    veltalixSubmitOrdersRequest.orderShippingInformation.HomeNightPhone = contactDetails.contactNumbers.FirstOrDefault(cn => cn.phoneType == Maritz.MMS.Entities.Participant.PhoneType.Business).phoneNumber;
+                                    veltalixSubmitOrdersRequest.orderShippingInformation.BusinessDayPhone = contactDetails.contactNumbers.FirstOrDefault(cn => cn.phoneType == Maritz.MMS.Entities.Participant.PhoneType.Business).phoneNumber;
                             }
                         }
                     }

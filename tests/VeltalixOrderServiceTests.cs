@@ -40,13 +40,15 @@ namespace Veltalix.Tests
             ApplicationData appData = Data(null, Guid.NewGuid()).appData;
             string taxId = service.EncryptTaxIDCPFNumber("98765432100", appData);
             StringWriter supplierConsole = new StringWriter();
-            SubmitOrdersSearchResult result;
+            SubmitOrdersSearchResult result, mobileInsteadOfBusiness;
             using (new SupplierEndpoint(SupplierPrefix, supplierConsole))
             {
+                mobileInsteadOfBusiness = Submit(order => order.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.contactNumbers[0].phoneType = Maritz.MMS.Entities.Participant.PhoneType.Mobile, Guid.NewGuid());
                 result = Submit(order => Customization(order, 0, "taxId").parameterValue = taxId, Guid.NewGuid());
             }
 
             Assert.Equal("SUCCESS", result.status.StatusMessage);
+            Assert.Equal("SUCCESS", mobileInsteadOfBusiness.status.StatusMessage);
             string primaryId = result.orderEntryResponses[0].orderStatusInfo.orderStatusDetail.shipToGroupStatuses[0].orderLineStatuses[0].orderItemCustomizations[0].customValue;
             Assert.EndsWith("-> 200 " + primaryId, supplierConsole.ToString().Trim());
             Assert.Contains("CPFNumber 98765432100, items [VendorName=VendorA Catalogue=Main Locale=pt-BR ItemSKU=SKU-100 Points=115 Quantity=1; "
