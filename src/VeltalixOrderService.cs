@@ -354,7 +354,7 @@ namespace Veltalix
                 }
                 //3.p Validation of OneFSOrderNumber field completed
                 string strOneFSOrderNumber = itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("MaritzTransactionId")) != null ? itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("MaritzTransactionId")).parameterValue : string.Empty;
-                if (strOneFSOrderNumber.ToString().Length > 20)
+                if (strOneFSOrderNumber.Length > 20)
                 {
                     responseStatus = PopulateStatus(ErrorFields.FIELD_TOO_LONG, new Dictionary<string, string> { { "RequiredFieldName", "OneFSOrderNumbe(SourceTranscationID)" }, { "MaximumLength", "20" } }, true);
                     return responseStatus;
@@ -530,7 +530,7 @@ namespace Veltalix
             // null key reaches the encryption call.
             if (ConfigurationManager.AppSettings["AESKey"] != null && ConfigurationManager.AppSettings["ProjectIdentifier"] != null)
                 aesKey = AESEncryptionDecryption.DecryptStringFromBytes_Aes(Convert.FromBase64String(ConfigurationManager.AppSettings["AESKey"] != null ? ConfigurationManager.AppSettings["AESKey"] : string.Empty));
-            requestGCOnlineOrder.EncryptedRequestToken = SecurityEncryptionDescryption.Encrypt(responseWithSensitiveInformation, aesKey).ToString();
+            requestGCOnlineOrder.EncryptedRequestToken = SecurityEncryptionDescryption.Encrypt(responseWithSensitiveInformation, aesKey);
             return requestGCOnlineOrder;
 
         }
@@ -581,7 +581,6 @@ namespace Veltalix
             try
             {
                 submitOrderResponse = new Maritz.MMS.Entities.Order.SubmitOrdersSearchResult();
-                responseGCOnlineOrder = new ResponseGCOnlineOrder();
                 responseGCOnlineOrder = InvokeVeltalixForSubmitOrders(veltalixRequest, out responseStatus);
 
                 // Both SUCCESS and FAILOVER_SUCCESS lead to decrypting the reply. Any other status
@@ -654,7 +653,7 @@ namespace Veltalix
                 responseStatus = PopulateStatus(ErrorFields.TIMEOUT, new Dictionary<string, string> { }, true);
                 if (submitOrderResponse != null)
                     submitOrderResponse.status = responseStatus;
-                EventServiceHelper.MakeLogEntry("ProcessingError", providerEvent, (Exception)ex, AppDomain.CurrentDomain.FriendlyName, Maritz.MMS.Entities.Performance.Severity.Error);
+                EventServiceHelper.MakeLogEntry("ProcessingError", providerEvent, ex, AppDomain.CurrentDomain.FriendlyName, Maritz.MMS.Entities.Performance.Severity.Error);
             }
             catch (Exception ex)
             {
@@ -748,7 +747,7 @@ namespace Veltalix
                 Dictionary<string, string> keyValues = new Dictionary<string, string>();
                 keyValues.Add("ErrorMessage", ex.Message);
                 serviceCallStatus = PopulateStatus(ErrorFields.TIMEOUT, keyValues, true);
-                EventServiceHelper.MakeLogEntry("Error while decrypting CPF Number | Error code 118 | Timeout error", providerEvent, (Exception)ex, AppDomain.CurrentDomain.FriendlyName, Maritz.MMS.Entities.Performance.Severity.Error);
+                EventServiceHelper.MakeLogEntry("Error while decrypting CPF Number | Error code 118 | Timeout error", providerEvent, ex, AppDomain.CurrentDomain.FriendlyName, Maritz.MMS.Entities.Performance.Severity.Error);
                 throw ex;
             }
             catch (Exception ex)
@@ -811,8 +810,7 @@ namespace Veltalix
         {
             try
             {
-                string serviceCode = provider;
-                this.providerEvent = InitializeEvent(serviceCode + "." + operationName, this.marsEvent.ClientName, parentEvent);
+                this.providerEvent = InitializeEvent(provider + "." + operationName, this.marsEvent.ClientName, parentEvent);
                 EventServiceHelper.CreateEvent(this.providerEvent as Maritz.MMS.Entities.Performance.MMSEvent);
             }
             catch
@@ -952,7 +950,6 @@ namespace Veltalix
             serviceCallStatus = new Maritz.MMS.Entities.Core.ServiceStatus();
             string endpointAddress = string.Empty;
             ResponseGCOnlineOrder responseGCOnlineOrder = null;
-            serviceCallStatus = new Maritz.MMS.Entities.Core.ServiceStatus();
             try
             {
                 // A non-null empty response is returned on every failure path. Callers must decide
@@ -1055,7 +1052,7 @@ namespace Veltalix
             {
                 UpdateProviderEvent(Mode.Error);
                 serviceCallStatus = PopulateStatus(ErrorFields.TIMEOUT, new Dictionary<string, string> { }, true);
-                EventServiceHelper.MakeLogEntry("ProcessingError", providerEvent, (Exception)ex, AppDomain.CurrentDomain.FriendlyName, Maritz.MMS.Entities.Performance.Severity.Error);
+                EventServiceHelper.MakeLogEntry("ProcessingError", providerEvent, ex, AppDomain.CurrentDomain.FriendlyName, Maritz.MMS.Entities.Performance.Severity.Error);
             }
             catch (Exception ex)
             {
@@ -1226,7 +1223,7 @@ namespace Veltalix
                     System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new System.IO.StringReader(message));
 
                     if (ConfigurationManager.AppSettings["SensitiveInfo"] != null)
-                        SensitiveInfo = ConfigurationManager.AppSettings["SensitiveInfo"].ToString();
+                        SensitiveInfo = ConfigurationManager.AppSettings["SensitiveInfo"];
 
                     if (!string.IsNullOrWhiteSpace(SensitiveInfo) && reader != null)
                     {
@@ -1239,10 +1236,10 @@ namespace Veltalix
                                 arrSensitiveInfoEach = info.Split('|');
                                 if (arrSensitiveInfoEach != null && arrSensitiveInfoEach.Length > 3)
                                 {
-                                    strNameSpace = arrSensitiveInfoEach[0].ToString();
-                                    strNodePahTo = arrSensitiveInfoEach[1].ToString();
-                                    strUnitDepth = arrSensitiveInfoEach[2].ToString();
-                                    strMethod = arrSensitiveInfoEach[3].ToString();
+                                    strNameSpace = arrSensitiveInfoEach[0];
+                                    strNodePahTo = arrSensitiveInfoEach[1];
+                                    strUnitDepth = arrSensitiveInfoEach[2];
+                                    strMethod = arrSensitiveInfoEach[3];
 
                                     if (int.TryParse(strUnitDepth, out unitDepth))
                                     {
