@@ -364,11 +364,11 @@ namespace Veltalix
                     responseStatus = PopulateStatus(ErrorFields.MISSING_REQUIRED_FIELD, new Dictionary<string, string> { { "RequiredFieldName", "OneFSOrderNumber" } }, true);
                     return responseStatus;
                 }
-                decimal intOutputNumber;
+                decimal marketPrice;
 
 
                 //3.r Validation of MarketPrice field completed
-                if (!decimal.TryParse(itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("MarketPrice")) != null ? itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("MarketPrice")).parameterValue : string.Empty, out intOutputNumber))
+                if (!decimal.TryParse(itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("MarketPrice")) != null ? itemCustomizations.FirstOrDefault(p => p.parameterName.Equals("MarketPrice")).parameterValue : string.Empty, out marketPrice))
                 {
                     responseStatus = PopulateStatus(ErrorFields.INVALID_DATA_TYPE, new Dictionary<string, string> { { "RequiredFieldName", "MarketPrice" } }, true);
                     return responseStatus;
@@ -519,18 +519,18 @@ namespace Veltalix
 
         private RequestGCOnlineOrder wrapXmlwithRequest(RequestToken requestToken)
         {
-            string responseWithSensitiveInformation = null;
+            string requestWithSensitiveInformation = null;
             string aesKey = null;
             RequestGCOnlineOrder requestGCOnlineOrder = new RequestGCOnlineOrder();
             // The whole request, including the decrypted tax id, is serialized to XML before
             // encryption. Only the encrypted form leaves this method.
-            responseWithSensitiveInformation = SerializeObject(requestToken);
+            requestWithSensitiveInformation = SerializeObject(requestToken);
             // The AESKey setting holds a base64 value that is itself decrypted to obtain the key
             // text. The key is loaded only when ProjectIdentifier is also configured; otherwise a
             // null key reaches the encryption call.
             if (ConfigurationManager.AppSettings["AESKey"] != null && ConfigurationManager.AppSettings["ProjectIdentifier"] != null)
                 aesKey = AESEncryptionDecryption.DecryptStringFromBytes_Aes(Convert.FromBase64String(ConfigurationManager.AppSettings["AESKey"] != null ? ConfigurationManager.AppSettings["AESKey"] : string.Empty));
-            requestGCOnlineOrder.EncryptedRequestToken = SecurityEncryptionDescryption.Encrypt(responseWithSensitiveInformation, aesKey);
+            requestGCOnlineOrder.EncryptedRequestToken = SecurityEncryptionDescryption.Encrypt(requestWithSensitiveInformation, aesKey);
             return requestGCOnlineOrder;
 
         }
@@ -823,7 +823,7 @@ namespace Veltalix
         /// This turns a decrypted supplier error reply into "ErrorCode: c|ErrorIdentifier:
         /// i|ErrorDescription: d". Text that is not XML is returned verbatim.
         /// </summary>
-        private string VeltalixResponseError(string RequestToken)
+        private string VeltalixResponseError(string errorResponse)
         {
             string returnStatus = string.Empty;
             XmlNode errorCodeNode;
@@ -832,10 +832,10 @@ namespace Veltalix
 
             try
             {
-                if (IsValidXML(RequestToken))
+                if (IsValidXML(errorResponse))
                 {
                     XmlDocument ResponseToken = new XmlDocument();
-                    ResponseToken.LoadXml(RequestToken);
+                    ResponseToken.LoadXml(errorResponse);
 
                     // The reply must contain ErrorCode, ErrorIdentifier and ErrorDescription under
                     // /ResponseToken/ErrorDetails. A missing node makes InnerText throw
@@ -926,7 +926,7 @@ namespace Veltalix
                 }
                 else
                 {
-                    returnStatus = RequestToken;
+                    returnStatus = errorResponse;
                 }
 
 
