@@ -1030,14 +1030,14 @@ namespace Veltalix
                     // HTTP 300, 400 and 401 are reported as invalid requests, and 406 as a missing
                     // field without a detailed message. Any other status is reported as a
                     // subsystem exception.
-                    switch ((int)response.StatusCode)
+                    switch (response.StatusCode)
                     {
-                        case 300:
-                        case 400:
-                        case 401:
+                        case HttpStatusCode.MultipleChoices:
+                        case HttpStatusCode.BadRequest:
+                        case HttpStatusCode.Unauthorized:
                             serviceCallStatus = PopulateStatus(ErrorFields.INVALID_REQUEST, keyValues, true);
                             break;
-                        case 406:
+                        case HttpStatusCode.NotAcceptable:
                             serviceCallStatus = PopulateStatus(ErrorFields.MISSING_REQUIRED_FIELD, keyValues, false);
                             break;
                         default:
@@ -1135,7 +1135,7 @@ namespace Veltalix
                         }
                         retStatus.DetailedMessage.Add(messageInfoParamsReplaced);
                     }
-                    else if (!populateDetailedMessage && statusArray.Length > 1 && retStatus.StatusCode == 107)
+                    else if (!populateDetailedMessage && statusArray.Length > 1 && retStatus.StatusCode == GetStatusCodeFromErrorMessage(ErrorFields.MISSING_REQUIRED_FIELD))
                     {
                         messageInfoParamsReplaced = string.Empty;
                         foreach (KeyValuePair<string, string> keypair in parameters)
